@@ -141,7 +141,8 @@ public class Tile
 
         NO_AI_FLOOD = 1 << 23,
         BOMB = 1 << 24,
-        PUDDLE = 1 << 25
+        PUDDLE = 1 << 25,
+        INVULNERABLE = 1 << 26
     }
 
     /// <summary>
@@ -185,7 +186,7 @@ public class Tile
     /// map.tiles. gameObject stays null for ids whose GetSprite case returns early, so those tiles
     /// are never placed.
     /// </summary>
-    public Tile(string name, int x, int y, string layerKey)
+    public Tile(string name, int x, int y, string layerKey = "entity")
     {
         active = true;
         // itemNum is unique per construction and goes into GameObject names.

@@ -1,0 +1,50 @@
+/// <summary>
+/// A player-side piece the player can swap with: RUNNER flees from the player, FIGHTER hits a monster
+/// beside it, STILL stays. One carrying a key drops it when it dies.
+/// </summary>
+public class Friend : Actor {
+	public enum Type { FIGHTER, RUNNER, STILL }
+
+	public Friend.Type type;
+
+	public Friend (string id, int x, int y, Friend.Type type, bool key) : base(id, x, y) {
+		this.type = type;
+		team = Team.PLAYER;
+		prop |= Prop.FRIEND | Prop.SWAPPABLE;
+		map.playerActors.Add(this);
+		if (key) spawned = "KeyItem";
+	}
+
+	public override void BeginTurn () {
+		if (actionTaken == gc.actionCount) return;
+		if (type == Type.RUNNER) {
+			Flee();
+			if (dir != Dir.NONE && CanWalk(dir)) {
+				SetMove(dir, false);
+				state = State.WALK;
+			}
+		}
+		else if (type == Type.FIGHTER) {
+			for (int i = 0; i < DIRS.Length; i++) {
+				Tile t = map.GetEntity(pos.Dir(DIRS[i]));
+				if (t != null && (t.prop & Prop.MONSTER) != 0) {
+					dir = DIRS[i];
+					t.Hit(this);
+					SetMove(dir, true);
+					state = State.ATTACK;
+					break;
+				}
+			}
+		}
+		map.tiles.TryGetValue(pos, out floor);
+	}
+
+	public override void EndTurn () {
+		base.EndTurn();
+		if (state != State.SLIDING) state = State.IDLE;
+	}
+
+	public override void Hit (Tile source, bool fatal = false) {
+		Kill();
+	}
+}

@@ -1,0 +1,3 @@
+public class Shroomer : Monster {
+	public Shroomer (string id, int x, int y) : base(id, x, y) {}
+}

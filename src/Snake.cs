@@ -1,0 +1,3 @@
+public class Snake : Walker {
+	public Snake (string id, int x, int y) : base(id, x, y) {}
+}

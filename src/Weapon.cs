@@ -1,0 +1,3 @@
+public class Weapon : Coin {
+	public Weapon (string id, int x, int y) : base(id, x, y) {}
+}

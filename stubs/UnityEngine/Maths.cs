@@ -1,0 +1,167 @@
+// Stand-in for the Unity engine: only what the game calls; nothing is drawn.
+using System;
+
+namespace UnityEngine;
+
+public struct Vector3 {
+	public float x, y, z;
+
+	public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
+
+	public static Vector3 zero => new Vector3(0, 0, 0);
+	public static Vector3 one => new Vector3(1, 1, 1);
+	public static Vector3 up => new Vector3(0, 1, 0);
+	public static Vector3 down => new Vector3(0, -1, 0);
+	public static Vector3 left => new Vector3(-1, 0, 0);
+	public static Vector3 right => new Vector3(1, 0, 0);
+
+	public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+
+	public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+	public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+	public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+	public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+	public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+	public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+	// Unity compares with a tolerance
+	public static bool operator ==(Vector3 a, Vector3 b) {
+		Vector3 d = a - b;
+		return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f;
+	}
+	public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+	public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
+	public override int GetHashCode() => HashCode.Combine(x, y, z);
+
+	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
+		t = Mathf.Clamp01(t);
+		return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+	}
+	public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+}
+
+public struct Vector2 {
+	public float x, y;
+
+	public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+	public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+}
+
+public struct Color {
+	public float r, g, b, a;
+
+	public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+	public static Color white => new Color(1, 1, 1);
+	public static Color black => new Color(0, 0, 0);
+	public static Color clear => new Color(0, 0, 0, 0);
+	public static Color red => new Color(1, 0, 0);
+	public static Color green => new Color(0, 1, 0);
+	public static Color blue => new Color(0, 0, 1);
+	public static Color yellow => new Color(1, 0.92f, 0.016f);
+
+	public static Color Lerp(Color a, Color b, float t) {
+		t = Mathf.Clamp01(t);
+		return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+	}
+}
+
+public struct Color32 {
+	public byte r, g, b, a;
+
+	public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+	public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+	public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+
+	static byte ToByte(float f) => (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255);
+}
+
+public struct Quaternion {
+	public float x, y, z, w;
+
+	Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+	public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+
+	// Unity's order: rotate about z, then x, then y (degrees)
+	public static Quaternion Euler(float x, float y, float z) {
+		const float H = (float)(Math.PI / 360);
+		float cx = (float)Math.Cos(x * H), sx = (float)Math.Sin(x * H);
+		float cy = (float)Math.Cos(y * H), sy = (float)Math.Sin(y * H);
+		float cz = (float)Math.Cos(z * H), sz = (float)Math.Sin(z * H);
+		return new Quaternion(
+			cz * cy * sx + cx * sy * sz,
+			cz * cx * sy - cy * sx * sz,
+			cx * cy * sz - cz * sx * sy,
+			cx * cy * cz + sx * sy * sz);
+	}
+
+	public Vector3 eulerAngles {
+		get {
+			float r12 = 2 * (y * z - w * x);
+			float ax, ay, az;
+			if (Math.Abs(r12) < 0.999999f) {
+				ax = (float)Math.Asin(-r12);
+				ay = (float)Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
+				az = (float)Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
+			} else {
+				ax = (float)(r12 < 0 ? Math.PI / 2 : -Math.PI / 2);
+				ay = (float)Math.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
+				az = 0;
+			}
+			return new Vector3(Degrees(ax), Degrees(ay), Degrees(az));
+		}
+		set { this = Euler(value.x, value.y, value.z); }
+	}
+
+	static float Degrees(float rad) {
+		float d = (float)(rad * 180 / Math.PI) % 360;
+		return d < 0 ? d + 360 : d + 0f; // + 0f turns -0 into 0
+	}
+
+	public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+		a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+		a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+		a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+		a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+
+	public static Vector3 operator *(Quaternion q, Vector3 v) {
+		// v + w*t + q.xyz x t, with t = 2 * (q.xyz x v)
+		float tx = 2 * (q.y * v.z - q.z * v.y), ty = 2 * (q.z * v.x - q.x * v.z), tz = 2 * (q.x * v.y - q.y * v.x);
+		return new Vector3(
+			v.x + q.w * tx + q.y * tz - q.z * ty,
+			v.y + q.w * ty + q.z * tx - q.x * tz,
+			v.z + q.w * tz + q.x * ty - q.y * tx);
+	}
+}
+
+public struct Rect {
+	public float x, y, width, height;
+
+	public Rect(float x, float y, float w, float h) { this.x = x; this.y = y; width = w; height = h; }
+}
+
+public static class Mathf {
+	public const float PI = (float)Math.PI;
+
+	public static float Round(float f) => (float)Math.Round(f);
+	public static int RoundToInt(float f) => (int)Math.Round(f);
+	public static int Abs(int v) => Math.Abs(v);
+	public static float Abs(float v) => Math.Abs(v);
+	public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+	public static int FloorToInt(float f) => (int)Math.Floor(f);
+	public static int Min(int a, int b) => Math.Min(a, b);
+	public static float Min(float a, float b) => Math.Min(a, b);
+	public static int Max(int a, int b) => Math.Max(a, b);
+	public static float Max(float a, float b) => Math.Max(a, b);
+	public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+	public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+	public static float Clamp01(float v) => Clamp(v, 0f, 1f);
+	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+	public static float Sin(float f) => (float)Math.Sin(f);
+	public static float Cos(float f) => (float)Math.Cos(f);
+	public static float Sqrt(float f) => (float)Math.Sqrt(f);
+	public static float Sign(float f) => f >= 0 ? 1 : -1;
+}
