@@ -70,7 +70,8 @@ public class GameController : MonoBehaviour {
 	}
 
 	public void Update () {
-		if (state == State.CHECKPOINT) state = State.PLAY;
+		// A checkpoint stepped on in the turn the player died must not undo the death.
+		if (state == State.CHECKPOINT) state = deathCount > 0 ? State.DEATH : State.PLAY;
 		if (WaitingForKey()) {
 			foreach (KeyValuePair<KeyCode, Tile.Dir> k in KEYS) {
 				if (Input.GetKeyDown(k.Key)) {
