@@ -4,7 +4,7 @@ using Xunit;
 
 public class PlayTests {
 	static Dictionary<char, string> LEGEND = new Dictionary<char, string>() {
-		{ 'P', "Player" }, { 'S', "Skeleton" }, { 'C', "Crate" }, { 'K', "KeyItem" }, { 'B', "Bomb" }, { 'T', "Stealth" }, { 'c', "Checkpoint" }
+		{ 'P', "Player" }, { 'S', "Skeleton" }, { 'C', "Crate" }, { 'K', "KeyItem" }, { 'B', "Bomb" }, { 'T', "Stealth" }, { 'c', "Checkpoint" }, { 'O', "Oil" }
 	};
 
 	static GameController Play (params string[] rows) {
@@ -12,8 +12,8 @@ public class PlayTests {
 	}
 
 	[Fact]
-	public void ATurnWalksBumpsAttacksPushesAndSwaps () {
-		GameController gc = Play("######", "#SP..#", "#..CK#", "#....#", "######");
+	public void ATurnWalksBumpsAttacksPushesSwapsAndSlides () {
+		GameController gc = Play("#########", "#SP.....#", "#..CKOO.#", "#.......#", "#########");
 		Tile skeleton = Game.At(gc, 1, 1);
 		Game.Press(gc, KeyCode.A);
 		Assert.False(skeleton.active);
@@ -26,7 +26,9 @@ public class PlayTests {
 		Game.Press(gc, KeyCode.RightArrow);
 		Assert.Equal(new Pos(4, 2), gc.player.pos);
 		Assert.Same(gc.player.follower, Game.At(gc, 3, 2));
-		Assert.Equal(5, gc.turnCount);
+		Game.Press(gc, KeyCode.D, KeyCode.S);
+		Assert.Equal(new Pos(6, 2), gc.player.pos);
+		Assert.Equal(7, gc.turnCount);
 	}
 
 	[Fact]
