@@ -6,7 +6,8 @@ using Xunit;
 public class MonsterTests {
 	static Dictionary<char, string> LEGEND = new Dictionary<char, string>() {
 		{ 'P', "Player" }, { 'B', "Bishop" }, { 'K', "King" }, { 'H', "Hopper" }, { 'G', "Ghost" }, { 'M', "Mimic" }, { 'J', "Mokujin" },
-		{ 'D', "Puddler" }, { 'u', "Puddle" }, { 'T', "TurnerCharge1" }, { '1', "Slime1" }, { 'X', "SkeletonPush" }, { 't', "Stealth" }
+		{ 'D', "Puddler" }, { 'u', "Puddle" }, { 'T', "TurnerCharge1" }, { '1', "Slime1" }, { 'X', "SkeletonPush" }, { 't', "Stealth" },
+		{ 'Z', "SkeletonBomb" }, { 'S', "Skeleton" }
 	};
 
 	// rows (between a top and a bottom wall) are played with keys; then id stands at x, y, or with
@@ -28,6 +29,7 @@ public class MonsterTests {
 	[InlineData("#P...T#", "w", 5, 1, "TurnerCharge")] // TurnerCharge: a turn spent turning
 	[InlineData("#P...T#", "ww", -1, 0, "")] // then a charge down the row into the player
 	[InlineData("#P...1#", "ww", 4, 1, "Slime")] // a slime moves every other turn
+	[InlineData("#PZS.#", "d", 3, 1, null)] // a bomb skeleton hit by the player blasts all round but the player
 	[InlineData("#.P.X#", "ww", 1, 1, "Player")] // a statue pushes the player
 	[InlineData("#.P.X#", "www", -1, 0, "")] // and crushes it against a wall
 	public void MonstersAnswerTheTurn (string rows, string keys, int x, int y, string id) {
