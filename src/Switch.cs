@@ -101,9 +101,8 @@ public class Switch : Tile {
       if (targets.Count == 0 && master != null) {
         theTargets = master.targets;
       }
-      // Checks the camera against this switch's own targets, but pans to theTargets, which fall
-      // back to the master's targets when this slave has none.
-      if (!gc.camControl.LookedAt(targets)) {
+      // A slave with no targets of its own pans to its master's.
+      if (!gc.camControl.LookedAt(theTargets)) {
         if (gc.player.gfx != null && gc.player.gfx.active) {
           gc.player.gfx.active = false;
         }
