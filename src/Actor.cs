@@ -318,7 +318,11 @@ public class Actor : Tile {
 	
 	public virtual void EndTurn () {
 		// Heavy pieces fire enter triggers only when they actually changed tile this turn.
-		if ((prop & Prop.HEAVY) != 0 && pos != oldPos && map.stepTriggers.ContainsKey(pos)) map.stepTriggers[pos].ForEach( c => { c(this, true); });
+		// Index loop: a trigger may remove triggers from this cell's list (Lock.Open), which makes ForEach throw.
+		if ((prop & Prop.HEAVY) != 0 && pos != oldPos && map.stepTriggers.ContainsKey(pos)) {
+			List<Map.StepTrigger> triggers = map.stepTriggers[pos];
+			for (int i = 0; i < triggers.Count; i++) triggers[i](this, true);
+		}
 		if (shadowRender != null) shadowHidden = (floor == null || (floor.prop & (Prop.WALL|Prop.NO_SHADOW)) != 0);
 		if (floor != null && (floor.prop & (Prop.STEALTH|Prop.FOG)) != 0) {
 			stealthed = 2;

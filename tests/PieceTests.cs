@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Switches, doors, keys, locks, pads, spawners, surprises and the look-at pan, played by key presses.
+/// </summary>
+public class PieceTests {
+	static Dictionary<char, string> legend = new Dictionary<char, string>() {
+		{ '@', "Player" }, { 's', "SoftSwitch" }, { 'h', "HardSwitch" }, { 'D', "Door" }, { 'S', "Skeleton" },
+		{ 'K', "KeyItem" }, { 'L', "Lock" }, { 'T', "TelePad" }, { 'P', "Spawner" }
+	};
+
+	static GameController Play (string extra, params string[] rows) {
+		return Game.Play(rows, legend, extra);
+	}
+
+	static string Conn (int sx, int sy, int mx, int my) {
+		return "<conn sx=\"" + sx + "\" sy=\"" + sy + "\" mx=\"" + mx + "\" my=\"" + my + "\"/>";
+	}
+
+	static void Press (GameController gc, string keys) {
+		foreach (char k in keys) Game.Press(gc, k == 'W' ? KeyCode.W : k == 'A' ? KeyCode.A : k == 'S' ? KeyCode.S : KeyCode.D);
+	}
+
+	static bool Closed (GameController gc, int x, int y) {
+		return gc.map.occupied.ContainsKey(new Pos(x, y));
+	}
+
+	[Fact]
+	public void SoftSwitchOpensDoorWhileCovered () {
+		GameController gc = Play(Conn(3, 0, 1, 0), "@s.D");
+		Press(gc, "D");
+		Assert.False(Closed(gc, 3, 0));
+		Press(gc, "D");
+		Assert.True(Closed(gc, 3, 0));
+	}
+
+	[Fact]
+	public void HardSwitchLatches () {
+		GameController gc = Play(Conn(3, 0, 1, 0), "@h.D");
+		Press(gc, "DD");
+		Assert.False(Closed(gc, 3, 0));
+	}
+
+	// The slave at (0,0) completes the group in one order, the master at (2,0) in the other.
+	[Theory]
+	[InlineData("A", "DD")]
+	[InlineData("D", "AA")]
+	public void EnslavedSwitchesOpenDoorOnlyWhenBothDown (string first, string second) {
+		GameController gc = Play(Conn(0, 0, 2, 0) + Conn(3, 0, 2, 0), "h@hD");
+		Press(gc, first);
+		Assert.True(Closed(gc, 3, 0));
+		Press(gc, second);
+		Assert.False(Closed(gc, 3, 0));
+	}
+
+	[Fact]
+	public void DoorConnectedToMonsterOpensWhenItIsKilled () {
+		GameController gc = Play(Conn(3, 0, 1, 0), "@S.D");
+		Press(gc, "D");
+		Assert.False(Closed(gc, 1, 0));
+		Assert.False(Closed(gc, 3, 0));
+	}
+
+	[Fact]
+	public void AreaSwitchOpensDoorWhenPlayerWalksIn () {
+		GameController gc = Play("<area>-,-,AreaSwitch1,-</area>" + Conn(3, 0, 2, 0), "@..D");
+		Press(gc, "D");
+		Assert.True(Closed(gc, 3, 0));
+		Press(gc, "D");
+		Assert.False(Closed(gc, 3, 0));
+	}
+
+	[Fact]
+	public void KeyFollowsPlayerAndOpensLock () {
+		GameController gc = Play("", "@K..", "..L.");
+		Tile key = Game.At(gc, 1, 0);
+		Press(gc, "DDD");
+		Assert.False(key.active);
+		Press(gc, "AS");
+		Assert.Equal(new Pos(2, 1), gc.player.pos);
+	}
+
+	[Fact]
+	public void TelePadMovesPlayerToItsTarget () {
+		GameController gc = Play(Conn(1, 0, 3, 1), "@T..", "....");
+		Press(gc, "D");
+		Assert.Equal(new Pos(3, 1), gc.player.pos);
+	}
+
+	[Fact]
+	public void SpawnersMonsterAppearsAfterItsDelay () {
+		// The path's length (2) is the delay; the PauseSpawn it hands on to lets the monster out a turn later.
+		GameController gc = Play("<levelControl>-,-,-,-,Skeleton</levelControl><path x=\"4\" y=\"0\" pts=\"4,0,4,2\"/>", "@#..P");
+		Press(gc, "DD");
+		Assert.False(Closed(gc, 4, 0));
+		Press(gc, "D");
+		Assert.IsType<Monster>(Game.At(gc, 4, 0));
+	}
+
+	// Stepped onto, it waits for the player to leave its tile; powered by a switch, it appears on the next turn.
+	[Theory]
+	[InlineData("", "DDA")]
+	[InlineData("<conn sx=\"2\" sy=\"0\" mx=\"1\" my=\"0\"/>", "DA")]
+	public void SurpriseAppearsWhenSteppedOnOrPowered (string conn, string keys) {
+		GameController gc = Play("<levelControl>-,-,Surprise</levelControl>" + conn, conn == "" ? "@.K" : "@sK");
+		Assert.False(Closed(gc, 2, 0));
+		Press(gc, keys);
+		Assert.IsType<Follower>(Game.At(gc, 2, 0));
+	}
+
+	[Fact]
+	public void SlaveSwitchPansToItsMastersTargets () {
+		// The switch at (0,0) is the slave of the monster's kill switch, which holds the door.
+		GameController gc = Play("<levelControl>LookAt,-,-,-,-</levelControl>" + Conn(0, 0, 2, 0) + Conn(4, 0, 2, 0), "h@S.D");
+		Press(gc, "D");
+		Assert.Empty(CameraControl.lookAtRegister);
+		Press(gc, "A");
+		Assert.Contains(gc.map.layers["entity"][new Pos(4, 0)], CameraControl.lookAtRegister);
+		Assert.False(Closed(gc, 4, 0));
+	}
+
+	[Fact]
+	public void KeyOpensLockFromCellWithAnotherTrigger () {
+		// The player's start holds a checkpoint's trigger; the lock's removes itself from that cell while the triggers run.
+		GameController gc = Play("", "@K", "L.");
+		Press(gc, "D");
+		Assert.False(Closed(gc, 0, 1));
+	}
+
+	[Fact]
+	public void DoorStaysOpenOnAPieceInItsDoorway () {
+		// The key holds the soft switch while the player passes, then leaves it from the doorway.
+		GameController gc = Play(Conn(3, 0, 2, 0), "@KsD.");
+		Press(gc, "DDDD");
+		Assert.IsType<Follower>(Game.At(gc, 3, 0));
+	}
+
+	[Fact]
+	public void SpawnWaitsWhileItsTileIsTaken () {
+		GameController gc = Play("<levelControl>-,Skeleton,-</levelControl><path x=\"1\" y=\"0\" pts=\"1,0,1,1\"/>", "@P#");
+		Press(gc, "DDD");
+		Assert.Same(gc.player, Game.At(gc, 1, 0));
+		Press(gc, "A");
+		Assert.IsType<Monster>(Game.At(gc, 1, 0));
+	}
+}
