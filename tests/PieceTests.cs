@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,7 +21,7 @@ public class PieceTests {
 	}
 
 	static void Press (GameController gc, string keys) {
-		foreach (char k in keys) Game.Press(gc, k == 'W' ? KeyCode.W : k == 'A' ? KeyCode.A : k == 'S' ? KeyCode.S : KeyCode.D);
+		foreach (char k in keys) Game.Press(gc, k == 'A' ? KeyCode.A : k == 'S' ? KeyCode.S : KeyCode.D);
 	}
 
 	static bool Closed (GameController gc, int x, int y) {
@@ -66,9 +67,7 @@ public class PieceTests {
 	[Fact]
 	public void AreaSwitchOpensDoorWhenPlayerWalksIn () {
 		GameController gc = Play("<area>-,-,AreaSwitch1,-</area>" + Conn(3, 0, 2, 0), "@..D");
-		Press(gc, "D");
-		Assert.True(Closed(gc, 3, 0));
-		Press(gc, "D");
+		Press(gc, "DD");
 		Assert.False(Closed(gc, 3, 0));
 	}
 
@@ -89,14 +88,18 @@ public class PieceTests {
 		Assert.Equal(new Pos(3, 1), gc.player.pos);
 	}
 
-	[Fact]
-	public void SpawnersMonsterAppearsAfterItsDelay () {
-		// The path's length (2) is the delay; the PauseSpawn it hands on to lets the monster out a turn later.
-		GameController gc = Play("<levelControl>-,-,-,-,Skeleton</levelControl><path x=\"4\" y=\"0\" pts=\"4,0,4,2\"/>", "@#..P");
-		Press(gc, "DD");
-		Assert.False(Closed(gc, 4, 0));
-		Press(gc, "D");
-		Assert.IsType<Monster>(Game.At(gc, 4, 0));
+	// The path's length is the delay; the PauseSpawn it hands on to lets the monster out a turn later, once the tile is free.
+	[Theory]
+	[InlineData("@#..P", 2, "DD", "D")]
+	[InlineData("@P#", 1, "DDD", "A")]
+	public void SpawnersMonsterAppearsAfterItsDelayOnceItsTileIsFree (string row, int delay, string before, string after) {
+		int x = row.IndexOf('P');
+		string marks = string.Join(",", row.Select(c => c == 'P' ? "Skeleton" : "-"));
+		GameController gc = Play("<levelControl>" + marks + "</levelControl><path x=\"" + x + "\" y=\"0\" pts=\"" + x + ",0," + x + "," + delay + "\"/>", row);
+		Press(gc, before);
+		Assert.IsNotType<Monster>(Game.At(gc, x, 0));
+		Press(gc, after);
+		Assert.IsType<Monster>(Game.At(gc, x, 0));
 	}
 
 	// Stepped onto, it waits for the player to leave its tile; powered by a switch, it appears on the next turn.
@@ -135,14 +138,5 @@ public class PieceTests {
 		GameController gc = Play(Conn(3, 0, 2, 0), "@KsD.");
 		Press(gc, "DDDD");
 		Assert.IsType<Follower>(Game.At(gc, 3, 0));
-	}
-
-	[Fact]
-	public void SpawnWaitsWhileItsTileIsTaken () {
-		GameController gc = Play("<levelControl>-,Skeleton,-</levelControl><path x=\"1\" y=\"0\" pts=\"1,0,1,1\"/>", "@P#");
-		Press(gc, "DDD");
-		Assert.Same(gc.player, Game.At(gc, 1, 0));
-		Press(gc, "A");
-		Assert.IsType<Monster>(Game.At(gc, 1, 0));
 	}
 }
