@@ -11,6 +11,9 @@ public class FireBall : Actor {
 	}
 
 	public override void BeginTurn () {
+		// What stepped onto its tile meets it before it flies on.
+		Burn();
+		if (!active) return;
 		Tile t = null;
 		map.tiles.TryGetValue(pos.Dir(dir), out t);
 		if (t == null || (t.prop & Prop.WALL) != 0) {

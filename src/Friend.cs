@@ -16,23 +16,27 @@ public class Friend : Actor {
 	}
 
 	public override void BeginTurn () {
-		if (actionTaken == gc.actionCount) return;
-		if (type == Type.RUNNER) {
-			Flee();
-			if (dir != Dir.NONE && CanWalk(dir)) {
-				SetMove(dir, false);
-				state = State.WALK;
+		// Swapped with the player, it has moved already this turn.
+		if (actionTaken != gc.actionCount) {
+			if (type == Type.RUNNER) {
+				// Fresh distances from the player, which friends (itself too) do not block.
+				map.FillWalkDist(map.enemyTargets, Prop.MONSTER | Prop.FRIEND, gc.trail);
+				Flee();
+				if (dir != Dir.NONE && CanWalk(dir)) {
+					SetMove(dir, false);
+					state = State.WALK;
+				}
 			}
-		}
-		else if (type == Type.FIGHTER) {
-			for (int i = 0; i < DIRS.Length; i++) {
-				Tile t = map.GetEntity(pos.Dir(DIRS[i]));
-				if (t != null && (t.prop & Prop.MONSTER) != 0) {
-					dir = DIRS[i];
-					t.Hit(this);
-					SetMove(dir, true);
-					state = State.ATTACK;
-					break;
+			else if (type == Type.FIGHTER) {
+				for (int i = 0; i < DIRS.Length; i++) {
+					SetTarget(DIRS[i]);
+					if (target != null && (target.prop & Prop.MONSTER) != 0) {
+						dir = DIRS[i];
+						target.Hit(this);
+						SetMove(dir, true);
+						state = State.ATTACK;
+						break;
+					}
 				}
 			}
 		}

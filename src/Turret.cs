@@ -6,7 +6,7 @@ public class Turret : Actor {
 	public int delay = DELAY;
 	public int count = DELAY;
 
-	public Turret (string id, int x, int y, Tile.Dir dir) : base(id, x, y, false) {
+	public Turret (string id, int x, int y, Tile.Dir dir) : base(id, x, y) {
 		this.dir = dir;
 		map.enemyActors.Add(this);
 	}
