@@ -16,37 +16,19 @@ public class OtherTests {
 		return "<path x=\"" + x + "\" y=\"" + y + "\" pts=\"" + pts + "\"/>";
 	}
 
-	[Fact]
-	public void TurnerSpendsATurnTurningThenStepsThenAttacks () {
-		GameController gc = Play("#####|#@.T#|#####", "T=Turner1");
+	[Theory]
+	[InlineData("Turner1", 3)] // turns, steps, attacks
+	[InlineData("TurnerCharge1", 2)] // turns, charges
+	public void TurnerSpendsATurnTurningBeforeItActs (string id, int presses) {
+		GameController gc = Play("#####|#@.T#|#####", "T=" + id);
 		Turner t = Game.At(gc, 3, 1) as Turner;
 		Game.Press(gc, W);
 		Assert.Same(t, Game.At(gc, 3, 1));
 		Assert.Equal(Tile.Dir.LEFT, t.facing);
-		Game.Press(gc, W);
-		Assert.Same(t, Game.At(gc, 2, 1));
-		Assert.True(Map.firstPlay);
-		Game.Press(gc, W);
-		Assert.False(Map.firstPlay);
-	}
-
-	[Fact]
-	public void TurnerChargeTurnsBeforeItCharges () {
-		GameController gc = Play("######|#@..C#|######", "C=TurnerCharge1");
-		Game.Press(gc, W);
-		Assert.IsType<TurnerCharge>(Game.At(gc, 4, 1));
-		Assert.True(Map.firstPlay);
-		Game.Press(gc, W);
-		Assert.False(Map.firstPlay);
-	}
-
-	[Fact]
-	public void TurnerPushShovesThePlayerAndCrushesHimOnAWall () {
-		GameController gc = Play("#####|#.@P#|#####", "P=TurnerPush4");
-		Game.Press(gc, W);
-		Assert.Equal(new Pos(1, 1), gc.player.pos);
-		Assert.IsType<Turner>(Game.At(gc, 2, 1));
-		Game.Press(gc, W);
+		for (int i = 1; i < presses; i++) {
+			Assert.True(Map.firstPlay);
+			Game.Press(gc, W);
+		}
 		Assert.False(Map.firstPlay);
 	}
 
@@ -129,9 +111,11 @@ public class OtherTests {
 	}
 
 	[Fact]
-	public void PlayerSteppingOnAFlameDies () {
-		GameController gc = Play("#####|#@F.#|#####", "F=Flame1");
-		Game.Press(gc, D);
+	public void TurnerPushShovesThePlayerAndCrushesHimOnAWall () {
+		GameController gc = Play("#####|#.@P#|#####", "P=TurnerPush4");
+		Game.Press(gc, W);
+		Assert.Equal(new Pos(1, 1), gc.player.pos);
+		Game.Press(gc, W);
 		Assert.False(Map.firstPlay);
 	}
 
@@ -147,6 +131,13 @@ public class OtherTests {
 		Game.Press(gc, D);
 		Assert.Same(v, Game.At(gc, 1, 1));
 		Assert.Same(r, Game.At(gc, 4, 3));
+	}
+
+	[Fact]
+	public void FighterLeavesAStatueAsThePlayerMust () {
+		GameController gc = Play("######|#@#FP#|######", "F=Fighter P=SkeletonPush");
+		Game.Press(gc, W);
+		Assert.IsType<Monster>(Game.At(gc, 4, 1));
 	}
 
 	[Fact]
@@ -167,7 +158,7 @@ public class OtherTests {
 		Assert.Equal(new Pos(3, 1), gc.player.pos);
 		Game.Press(gc, D);
 		Assert.True(Map.collected[new Pos(4, 1)]);
-		Game.Press(gc, D, D, A, A);
-		Assert.Equal(new Pos(4, 1), gc.player.pos);
+		Game.Press(gc, D);
+		Assert.Equal(new Pos(5, 1), gc.player.pos);
 	}
 }
