@@ -62,6 +62,11 @@ public class GameController : MonoBehaviour {
 
 	public void Start () {
 		map = new Map(level, mode == Mode.ENDLESS);
+		// Each endless map is a new run.
+		if (mode == Mode.ENDLESS) {
+			roomScore = 0;
+			UpdateScoreText();
+		}
 		if (debugWalkDist) map.InitDebugWalkDist();
 		trail.Clear();
 		trail.Add(player.pos);

@@ -29,8 +29,9 @@ public class Gate {
 		advanced = true;
 	}
 
+	// The trigger outlives a pruned room's tile, and a later room may lay floor over that spot.
 	public void StepTrigger (Tile t, bool entering) {
-		if (!entering || used || t != Tile.gc.player) return;
+		if (!entering || used || !tile.active || t != Tile.gc.player) return;
 		used = true;
 		if (advanced) Room.IncrementRoom();
 		Room.Create(t.pos, tile.pos, Tile.map.tiles, dir, room);

@@ -334,12 +334,13 @@ public class Room {
                 Pos g = new Pos(gx, gy);
                 int distToEntrance = g.DistTo(entrance);
                 // The gate farthest from the entrance becomes the advanced gate. In a shop room
-                // the nearest gate opens the shop closet instead.
+                // the nearest gate opens the shop closet instead; on a tie the later gate, so the
+                // shop never takes the advanced gate.
                 if (distToEntrance > farthest) {
                     far = g;
                     farthest = distToEntrance;
                 }
-                if (shoppingTime && distToEntrance < closest) {
+                if (shoppingTime && distToEntrance <= closest) {
                     shopGate = g;
                     closest = distToEntrance;
                     shopGateDir = dir1;
