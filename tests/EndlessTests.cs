@@ -66,8 +66,8 @@ public class EndlessTests {
 		Assert.Equal(2, gates.Count);
 		for (int y = r.y; y < r.y + r.height; y++) {
 			for (int x = r.x; x < r.x + r.width; x++) {
+				if (x != r.x && y != r.y && x != r.x + r.width - 1 && y != r.y + r.height - 1) continue;
 				Pos p = new Pos(x, y);
-				if (r.Contains(p.Dir(Tile.Dir.UP)) && r.Contains(p.Dir(Tile.Dir.DOWN)) && r.Contains(p.Dir(Tile.Dir.LEFT)) && r.Contains(p.Dir(Tile.Dir.RIGHT))) continue;
 				Gate g = gates.Find(gate => gate.tile.pos == p);
 				Tile.Prop prop = gc.map.tiles[p].prop;
 				if (g == null) Assert.True((prop & Tile.Prop.WALL) != 0, p + " is no wall");
@@ -181,7 +181,6 @@ public class EndlessTests {
 		Advance(gc, 1);
 		Map map = gc.map;
 		gc.player.Hit(gc.player);
-		Game.Press(gc);
 		for (int i = 0; i < 100 && !gc.WaitingForKey(); i++) gc.Update();
 		Assert.NotSame(map, gc.map);
 		Assert.Single(Room.rooms);
