@@ -25,18 +25,12 @@ public class FadeGfx : Gfx {
 			return;
 		}
 		frame++;
-		SetAlpha(Mathf.Lerp(from, to, frame / (float)frames));
+		SetAlpha(r, Mathf.Lerp(from, to, frame / (float)frames));
 		if (frame >= frames) Kill(true);
 	}
 	
-	void SetAlpha (float a) {
-		Color c = r.color;
-		c.a = a;
-		r.color = c;
-	}
-	
 	public override void Kill (bool pool) {
-		SetAlpha(to);
+		SetAlpha(r, to);
 		if (destroy) {
 			destroy = false;
 			Tile.gc.DestroySpriteObj(r, ds);

@@ -9,4 +9,10 @@ public class Gfx {
 	public virtual void Kill (bool pool) {
 		active = false;
 	}
+	
+	protected static void SetAlpha (SpriteRenderer r, float a) {
+		Color c = r.color;
+		c.a = a;
+		r.color = c;
+	}
 }

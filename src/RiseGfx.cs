@@ -21,11 +21,7 @@ public class RiseGfx : Gfx {
 	
 	void Set (float t) {
 		transform.localPosition = home + Vector3.down * (DROP * (1 - t));
-		if (fadeIn) {
-			Color c = r.color;
-			c.a = t;
-			r.color = c;
-		}
+		if (fadeIn) SetAlpha(r, t);
 	}
 	
 	public override void Main () {

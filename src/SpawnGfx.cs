@@ -10,23 +10,17 @@ public class SpawnGfx : Gfx {
 	public SpawnGfx (SpriteRenderer r, DepthSorter ds) {
 		this.r = r;
 		transform = r.transform;
-		SetAlpha(0);
-	}
-	
-	void SetAlpha (float a) {
-		Color c = r.color;
-		c.a = a;
-		r.color = c;
+		SetAlpha(r, 0);
 	}
 	
 	public override void Main () {
 		frame++;
-		SetAlpha(frame / (float)FRAMES);
+		SetAlpha(r, frame / (float)FRAMES);
 		if (frame >= FRAMES) active = false;
 	}
 	
 	public void Release () {
-		SetAlpha(1);
+		SetAlpha(r, 1);
 		active = false;
 	}
 	

@@ -9,19 +9,14 @@ public struct Vector3 {
 	public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
 
 	public static Vector3 zero => new Vector3(0, 0, 0);
-	public static Vector3 one => new Vector3(1, 1, 1);
 	public static Vector3 up => new Vector3(0, 1, 0);
 	public static Vector3 down => new Vector3(0, -1, 0);
 	public static Vector3 left => new Vector3(-1, 0, 0);
 	public static Vector3 right => new Vector3(1, 0, 0);
 
-	public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-
 	public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 	public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-	public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 	public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-	public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
 	public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 	// Unity compares with a tolerance
 	public static bool operator ==(Vector3 a, Vector3 b) {
@@ -36,7 +31,6 @@ public struct Vector3 {
 		t = Mathf.Clamp01(t);
 		return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 	}
-	public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 }
 
 public struct Vector2 {
@@ -45,7 +39,6 @@ public struct Vector2 {
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-	public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 }
 
 public struct Color {
@@ -54,17 +47,7 @@ public struct Color {
 	public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
 	public static Color white => new Color(1, 1, 1);
-	public static Color black => new Color(0, 0, 0);
-	public static Color clear => new Color(0, 0, 0, 0);
-	public static Color red => new Color(1, 0, 0);
 	public static Color green => new Color(0, 1, 0);
-	public static Color blue => new Color(0, 0, 1);
-	public static Color yellow => new Color(1, 0.92f, 0.016f);
-
-	public static Color Lerp(Color a, Color b, float t) {
-		t = Mathf.Clamp01(t);
-		return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-	}
 }
 
 public struct Color32 {
@@ -73,9 +56,6 @@ public struct Color32 {
 	public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
 	public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-	public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-
-	static byte ToByte(float f) => (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255);
 }
 
 public struct Quaternion {
@@ -126,15 +106,6 @@ public struct Quaternion {
 		a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
 		a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
 		a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-
-	public static Vector3 operator *(Quaternion q, Vector3 v) {
-		// v + w*t + q.xyz x t, with t = 2 * (q.xyz x v)
-		float tx = 2 * (q.y * v.z - q.z * v.y), ty = 2 * (q.z * v.x - q.x * v.z), tz = 2 * (q.x * v.y - q.y * v.x);
-		return new Vector3(
-			v.x + q.w * tx + q.y * tz - q.z * ty,
-			v.y + q.w * ty + q.z * tx - q.x * tz,
-			v.z + q.w * tz + q.x * ty - q.y * tx);
-	}
 }
 
 public struct Rect {
@@ -154,14 +125,9 @@ public static class Mathf {
 	public static int FloorToInt(float f) => (int)Math.Floor(f);
 	public static int Min(int a, int b) => Math.Min(a, b);
 	public static float Min(float a, float b) => Math.Min(a, b);
-	public static int Max(int a, int b) => Math.Max(a, b);
 	public static float Max(float a, float b) => Math.Max(a, b);
 	public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-	public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 	public static float Clamp01(float v) => Clamp(v, 0f, 1f);
 	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 	public static float Sin(float f) => (float)Math.Sin(f);
-	public static float Cos(float f) => (float)Math.Cos(f);
-	public static float Sqrt(float f) => (float)Math.Sqrt(f);
-	public static float Sign(float f) => f >= 0 ? 1 : -1;
 }

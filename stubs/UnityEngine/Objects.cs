@@ -44,9 +44,7 @@ public class Component : Object {
 	public override string name { get => gameObject.name; set => gameObject.name = value; }
 }
 
-public class Behaviour : Component {
-	public bool enabled = true;
-}
+public class Behaviour : Component { }
 
 public class MonoBehaviour : Behaviour { }
 
@@ -55,17 +53,13 @@ public class Transform : Component, IEnumerable {
 
 	public Vector3 localPosition { get; set; }
 	public Quaternion localRotation { get; set; } = Quaternion.identity;
-	public Vector3 localScale { get; set; } = Vector3.one;
 	public Transform parent { get; private set; }
-	public int childCount => children.Count;
 
 	public void SetParent(Transform p) {
 		parent?.children.Remove(this);
 		parent = p;
 		p?.children.Add(this);
 	}
-
-	public Transform GetChild(int i) => children[i];
 
 	public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 }

@@ -8,10 +8,6 @@ namespace UnityEngine.UI {
 }
 
 namespace UnityEngine.Assertions {
-	public static class Assert {
-		// Unity's default logs a failed assertion and carries on
-		public static void IsTrue(bool condition) {
-			if (!condition) Debug.Log("Assertion failed");
-		}
-	}
+	// Only the namespace is named by the game.
+	public static class Assert { }
 }
