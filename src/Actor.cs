@@ -323,6 +323,8 @@ public class Actor : Tile {
 			List<Map.StepTrigger> triggers = map.stepTriggers[pos];
 			for (int i = 0; i < triggers.Count; i++) triggers[i](this, true);
 		}
+		// A piece that skips SetMove next turn (resting, turning) must not fire them again.
+		oldPos = pos;
 		if (shadowRender != null) shadowHidden = (floor == null || (floor.prop & (Prop.WALL|Prop.NO_SHADOW)) != 0);
 		if (floor != null && (floor.prop & (Prop.STEALTH|Prop.FOG)) != 0) {
 			stealthed = 2;

@@ -20,7 +20,7 @@ public class FireBall : Actor {
 			Kill();
 			return;
 		}
-		map.airOccupied.Remove(pos);
+		if (map.airOccupied.TryGetValue(pos, out t) && t == this) map.airOccupied.Remove(pos);
 		SetMove(dir, false);
 		state = State.WALK;
 		map.airOccupied[pos] = this;
@@ -44,7 +44,8 @@ public class FireBall : Actor {
 	}
 
 	public override void Kill (bool pool = true) {
-		map.airOccupied.Remove(pos);
+		Tile t;
+		if (map.airOccupied.TryGetValue(pos, out t) && t == this) map.airOccupied.Remove(pos);
 		base.Kill(pool);
 	}
 }

@@ -27,8 +27,6 @@ public class Follower : Actor {
 
 	public override void BeginTurn () {
 		if (actionTaken == gc.actionCount) return;
-		// Unless it steps below, EndTurn must not fire the enter triggers of its tile again.
-		oldPos = pos;
 		if (leader == null || leader.pos == leader.oldPos || map.occupied.ContainsKey(leader.oldPos)) return;
 		for (int i = 0; i < DIRS.Length; i++) {
 			if (pos.Dir(DIRS[i]) == leader.oldPos) {

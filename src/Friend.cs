@@ -10,7 +10,7 @@ public class Friend : Actor {
 	public Friend (string id, int x, int y, Friend.Type type, bool key) : base(id, x, y) {
 		this.type = type;
 		team = Team.PLAYER;
-		prop |= Prop.FRIEND | Prop.SWAPPABLE;
+		prop |= Prop.FRIEND | Prop.SWAPPABLE | Prop.HEAVY;
 		map.playerActors.Add(this);
 		if (key) spawned = "KeyItem";
 	}

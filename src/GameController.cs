@@ -131,10 +131,11 @@ public class GameController : MonoBehaviour {
 		moveCount++;
 		List<Actor> actors = new List<Actor>(map.playerActors);
 		actors.AddRange(map.enemyActors);
-		actors.ForEach(a => { if (a.active) a.Main(); });
+		// A pushed actor is moved and ended by its pusher (Monster.Main, Monster.EndTurn).
+		actors.ForEach(a => { if (a.active && a.pushCount != actionCount) a.Main(); });
 		if (moveCount < Actor.MOVE_FRAMES) return;
 
-		actors.ForEach(a => { if (a.active) a.EndTurn(); });
+		actors.ForEach(a => { if (a.active && a.pushCount != actionCount) a.EndTurn(); });
 		map.playerActors.RemoveAll(a => !a.active);
 		map.enemyActors.RemoveAll(a => !a.active);
 		new List<Tile>(map.coverable).ForEach(t => t.CheckCovered());

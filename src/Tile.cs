@@ -1499,7 +1499,8 @@ public class Tile
         // A heavy actor spawned onto a step trigger fires it at once, as it never stepped onto it.
         if (this is Actor && (prop & Prop.HEAVY) != 0 && map.stepTriggers.ContainsKey(pos))
         {
-            map.stepTriggers[pos].ForEach(c => c.Invoke(this, true));
+            List<Map.StepTrigger> triggers = map.stepTriggers[pos];
+            for (int i = 0; i < triggers.Count; i++) triggers[i].Invoke(this, true);
         }
 
         return spawnGfx;

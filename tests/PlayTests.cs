@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -80,5 +81,35 @@ public class PlayTests {
 		Game.Press(gc, KeyCode.D);
 		Assert.Equal("9", gc.map.walkDistText[new Pos(1, 1)].text);
 		foreach (KeyValuePair<Pos, int> d in gc.map.walkDist) Assert.Equal(d.Value.ToString(), gc.map.walkDistText[d.Key].text);
+	}
+
+	// Each piece takes its step triggers and its turn once, and holds only its own place in the maps.
+	[Fact]
+	public void PiecesTakeTheirTriggersAndTheirTurnOnce () {
+		Dictionary<char, string> legend = new Dictionary<char, string>() {
+			{ '@', "Player" }, { 'L', "Lock" }, { 'p', "Spawner" }, { 't', "TelePad" }, { '1', "Slime" }, { 'c', "Checkpoint" },
+			{ 'X', "SkeletonPush" }, { 'R', "Runner1" }, { 'h', "HardSwitch" }, { 'D', "Door" }, { 'F', "Turret2" }
+		};
+		// A key spawned beside two locks: the first lock's Open removes triggers from its cell while they run.
+		GameController gc = Game.Play(new[] { "@....", ".LpL.", "....." }, legend, "<levelControl>-:7,KeyItem,-:7</levelControl><path x=\"2\" y=\"1\" pts=\"2,1,2,2\"/>");
+		Game.Press(gc, KeyCode.W, KeyCode.W, KeyCode.W);
+		Assert.False(gc.map.occupied.ContainsKey(new Pos(1, 1)) && gc.map.occupied.ContainsKey(new Pos(3, 1)));
+		// A slime resting on the pad it arrived at stays there.
+		gc = Game.Play(new[] { "@....t.1", ".", "t" }, legend, "<conn sx=\"5\" sy=\"0\" mx=\"0\" my=\"2\"/><conn sx=\"0\" sy=\"2\" mx=\"5\" my=\"0\"/>");
+		Game.Press(gc, KeyCode.W, KeyCode.W, KeyCode.W, KeyCode.W);
+		Assert.IsType<Monster>(Game.At(gc, 0, 2));
+		// The player pushed onto a checkpoint ends each turn once.
+		gc = Game.Play(new[] { "c@.X" }, legend);
+		Game.Press(gc, KeyCode.W, KeyCode.W);
+		Assert.Equal(2, gc.player.turnCount);
+		// A runner fleeing over a hard switch presses it.
+		gc = Game.Play(new[] { "@R.h..", ".", "D" }, legend, "<conn sx=\"0\" sy=\"2\" mx=\"3\" my=\"0\"/>");
+		Game.Press(gc, KeyCode.W, KeyCode.W, KeyCode.W, KeyCode.W);
+		Assert.False(gc.map.occupied.ContainsKey(new Pos(0, 2)));
+		// A row of fireballs, the player far from the turret so that it fires before the older ball leaves
+		// that tile: each ball removes only its own airOccupied entry.
+		gc = Game.Play(new[] { "F.........", "##########", "         @" }, legend, "<path x=\"0\" y=\"0\" pts=\"0,0,1,0\"/>");
+		for (int i = 0; i < 8; i++) Game.Press(gc, KeyCode.W);
+		Assert.Equal(8, gc.map.enemyActors.OfType<FireBall>().Count(f => gc.map.airOccupied[f.pos] == f));
 	}
 }
