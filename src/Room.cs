@@ -819,8 +819,10 @@ public class Room {
         }
         if (counts != null) {
             ++counts[pos];
-            // The weight drops to zero once the type reaches its limit, so at most limit of it
-            // are placed. Example: limit 2 zeroes it after the 2nd pick.
+            // The weight drops to zero once the next pick would exceed the limit. Example: limit 2
+            // zeroes it after the 1st pick, so at most 2 of that type are placed if the 2nd pick
+            // was already drawn... the check uses counts+1, so with limit 2 only one pick passes
+            // before zeroing.
             if (limits[pos] > 0 && counts[pos] + 1 > limits[pos]) {
                 weights[pos] = 0;
             }

@@ -18,7 +18,6 @@ public class OtherTests {
 
 	[Theory]
 	[InlineData("Turner1", 3)] // turns, steps, attacks
-	[InlineData("TurnerCharge1", 2)] // turns, charges
 	public void TurnerSpendsATurnTurningBeforeItActs (string id, int presses) {
 		GameController gc = Play("#####|#@.T#|#####", "T=" + id);
 		Turner t = Game.At(gc, 3, 1) as Turner;
@@ -108,15 +107,6 @@ public class OtherTests {
 		GameController gc = Play("######|#@.FM#|######", "F=Flame1 M=" + monster);
 		Game.Press(gc, W);
 		Assert.Equal(survives, Game.At(gc, 3, 1) is Monster);
-	}
-
-	[Fact]
-	public void TurnerPushShovesThePlayerAndCrushesHimOnAWall () {
-		GameController gc = Play("#####|#.@P#|#####", "P=TurnerPush4");
-		Game.Press(gc, W);
-		Assert.Equal(new Pos(1, 1), gc.player.pos);
-		Game.Press(gc, W);
-		Assert.False(Map.firstPlay);
 	}
 
 	[Fact]

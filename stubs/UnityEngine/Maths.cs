@@ -18,14 +18,6 @@ public struct Vector3 {
 	public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 	public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 	public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-	// Unity compares with a tolerance
-	public static bool operator ==(Vector3 a, Vector3 b) {
-		Vector3 d = a - b;
-		return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f;
-	}
-	public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-	public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
-	public override int GetHashCode() => HashCode.Combine(x, y, z);
 
 	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
 		t = Mathf.Clamp01(t);
@@ -37,8 +29,6 @@ public struct Vector2 {
 	public float x, y;
 
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
-
-	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 }
 
 public struct Color {
@@ -79,26 +69,7 @@ public struct Quaternion {
 	}
 
 	public Vector3 eulerAngles {
-		get {
-			float r12 = 2 * (y * z - w * x);
-			float ax, ay, az;
-			if (Math.Abs(r12) < 0.999999f) {
-				ax = (float)Math.Asin(-r12);
-				ay = (float)Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
-				az = (float)Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
-			} else {
-				ax = (float)(r12 < 0 ? Math.PI / 2 : -Math.PI / 2);
-				ay = (float)Math.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
-				az = 0;
-			}
-			return new Vector3(Degrees(ax), Degrees(ay), Degrees(az));
-		}
 		set { this = Euler(value.x, value.y, value.z); }
-	}
-
-	static float Degrees(float rad) {
-		float d = (float)(rad * 180 / Math.PI) % 360;
-		return d < 0 ? d + 360 : d + 0f; // + 0f turns -0 into 0
 	}
 
 	public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
@@ -120,7 +91,6 @@ public static class Mathf {
 	public static float Round(float f) => (float)Math.Round(f);
 	public static int RoundToInt(float f) => (int)Math.Round(f);
 	public static int Abs(int v) => Math.Abs(v);
-	public static float Abs(float v) => Math.Abs(v);
 	public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 	public static int FloorToInt(float f) => (int)Math.Floor(f);
 	public static int Min(int a, int b) => Math.Min(a, b);

@@ -10,7 +10,6 @@ public class Object {
 
 	public static void Destroy(Object obj) {
 		if (obj is GameObject go) go.transform.SetParent(null);
-		else if (obj is Component c) c.gameObject.components.Remove(c);
 	}
 }
 

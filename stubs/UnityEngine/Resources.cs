@@ -38,7 +38,7 @@ public class WWW {
 	}
 }
 
-public enum RuntimePlatform { WindowsPlayer, LinuxPlayer, OSXPlayer }
+public enum RuntimePlatform { WindowsPlayer, LinuxPlayer }
 
 public static class Application {
 	public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
