@@ -102,6 +102,8 @@ public class Map {
 		layers["tile"] = new Dictionary<Pos, Tile>();
 		layers["entity"] = new Dictionary<Pos, Tile>();
 		layers["levelControl"] = new Dictionary<Pos, Tile>();
+		layers["surface"] = new Dictionary<Pos, Tile>();
+		layers["area"] = new Dictionary<Pos, Tile>();
 		tiles = layers["tile"];
 
 		procedural = DepthSorter.lighting = _procedural;
@@ -418,6 +420,9 @@ public class Map {
 						Tile entity = Tile.CreateTile(letID, x, y, layerLayerKey);
 						if (entity != null) {
 							this.layers[layerLayerKey][new Pos(x, y)] = entity;
+							if (layerLayerKey != "entity" && rot > 0) {
+								entity.transform.localRotation = Tile.ROT[rot % 4];
+							}
 							if (layerLayerKey != "entity" && hFlip) {
 								entity.transform.localRotation *= Tile.FLIPPEDX;
 							}
@@ -708,7 +713,8 @@ public class Map {
 		int x = Mathf.FloorToInt(v.x * INV_SCALE);
 		int y = Mathf.FloorToInt(v.y * INV_SCALE);
 		if (x >= 0 && y >= 0 && x < width && y < height) {
-			Tile t = tiles[new Pos(x, y)];
+			Tile t = null;
+			tiles.TryGetValue(new Pos(x, y), out t);
 			// Blank "-" tiles count as no floor.
 			if (t != null && t.id != "-") {
 				return t;

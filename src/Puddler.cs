@@ -266,6 +266,7 @@ public class Puddler : Actor
         {
             anim.SetScene("sleep");
             asleep = SLEEP;
+            prop |= Tile.Prop.PUDDLE | Tile.Prop.INVULNERABLE;
             // Freeing the tile while asleep lets others walk onto it. Resurfacing waits until it
             // is empty again.
             Tile.map.occupied.Remove(pos);

@@ -608,8 +608,8 @@ public class Room {
             string prefix = Tile.PrefixAndNumber(nameOnly, out gapInt);
             tiles.TryGetValue(p, out t);
             if (t != null) {
-                // Reserved cells keep their plain floor.
-                if (prefix == RESERVED) {
+                // Reserved and empty cells keep their plain floor.
+                if (prefix == RESERVED || prefix == string.Empty) {
                     continue;
                 }
                 if (prefix == null) {

@@ -61,8 +61,7 @@ public class Switch : Tile {
         mode = Mode.AREA;
         silent = true;
         targets = new List<Tile>();
-        // An area switch is covered from each trigger position; Activate removes all of them,
-        // including ones added through AddTrigger only when they are also keys here.
+        // An area switch is covered from each trigger position; Activate removes all of them.
         triggers = new Dictionary<Pos, Map.StepTrigger>{{ pos, StepTrigger }};
         break;
       default:
@@ -87,7 +86,8 @@ public class Switch : Tile {
   }
 
   public void AddTrigger(Pos p) {
-    Tile.map.AddStepTrigger(p, StepTrigger);
+    if (!triggers.ContainsKey(p)) Tile.map.AddStepTrigger(p, StepTrigger);
+    triggers[p] = StepTrigger;
   }
 
   public void Trigger() {

@@ -279,7 +279,7 @@ public class Tile
                     return null;
                 default:
                     // Any other marker names what the entity here leaves behind when it dies.
-                    ret = map.layers["entity"][new Pos(x, y)];
+                    map.layers["entity"].TryGetValue(new Pos(x, y), out ret);
                     if (ret != null) ret.SetSpawned(id);
                     return null;
             }
@@ -390,7 +390,7 @@ public class Tile
                 ret = new Lock(id, x, y);
                 break;
             case "LookAt":
-                ret = map.layers["entity"][new Pos(x, y)];
+                map.layers["entity"].TryGetValue(new Pos(x, y), out ret);
                 if (ret != null) ret.lookAt = true;
                 return null;
             case "Mimic": //pretends to be a chest, could be id == "Chest"
@@ -562,7 +562,7 @@ public class Tile
                 break;
             case "Surprise":
                 // The entity is killed and replaced in the layer by a Surprise with the same name.
-                ret = map.layers["entity"][new Pos(x, y)];
+                map.layers["entity"].TryGetValue(new Pos(x, y), out ret);
                 if (ret != null)
                 {
                     ret = ret.SetSurprise();
@@ -865,7 +865,11 @@ public class Tile
 
         // Any previous shadow goes first, so calling this again rebuilds the shadow rather than
         // stacking a second one.
-        if (shadowRender != null) gc.DestroySpriteObj(shadowRender, shadowDepthSorter);
+        if (shadowRender != null)
+        {
+            gc.DestroySpriteObj(shadowRender, shadowDepthSorter);
+            shadowRender = null;
+        }
 
         Tile NW = null;
         Tile N = null;
@@ -1110,7 +1114,7 @@ public class Tile
         }
     
         r = gc.CreateSpriteObj(Lib.inst.stealthBling[0], Vector3AtTile(pos), "tile", "stealthBling");
-        if (newSprite != null) renderer.sprite = null;
+        if (newSprite != null) renderer.sprite = newSprite;
 
         extraRenderers.Add(r);
         ds = DepthSorter.last;

@@ -54,7 +54,7 @@ public class EndlessTests {
 	}
 
 	static Tile Piece (GameController gc, Pos p) {
-		return gc.map.allTiles.Find(t => t.active && t.pos == p && t.layerKey == "entity" && t.id != "");
+		return gc.map.allTiles.Find(t => t.active && t.pos == p && t.layerKey == "entity");
 	}
 
 	[Fact]
@@ -97,6 +97,8 @@ public class EndlessTests {
 		Assert.Equal(1, Room.roomCount);
 		Assert.Equal(1, GameController.roomScore);
 		Assert.Equal("1", gc.scoreText.text);
+		// Plan cells left empty stay plain floor.
+		Assert.DoesNotContain(gc.map.allTiles, t => t.name == "");
 
 		// A used gate triggers no more.
 		Game.Press(gc, KEY[Tile.FLIP_DIR[gate.dir]], KEY[gate.dir]);

@@ -24,10 +24,14 @@ public class LoadTests {
 
 	[Fact]
 	public void LayerRunsAndSkipsKeepCellPositions () {
-		GameController gc = Game.Start(Xml(4, 3, "<tile>Wall:3,-:2,Floor:3,Floor:4</tile><entity>-:5,Player,-:2,Skeleton</entity>"));
+		// A marker over an empty entity cell marks nothing; '+' turns a tile a quarter clockwise.
+		GameController gc = Game.Start(Xml(4, 3, "<tile>Wall+:3,-:2,Floor:3,Floor:4</tile><entity>-:5,Player,-:2,Skeleton</entity><levelControl>LookAt</levelControl><surface>-:5,Floor</surface>"));
 		Map map = gc.map;
 		Assert.Equal("Wall", map.tiles[new Pos(2, 0)].id);
+		Assert.Equal(Tile.ROT[Tile.RIGHT], map.tiles[new Pos(2, 0)].transform.localRotation);
 		Assert.False(map.tiles.ContainsKey(new Pos(3, 0)));
+		Assert.Null(map.GetFloorTile(new UnityEngine.Vector3(3 * Map.SCALE, 0)));
+		Assert.Equal("Floor", map.layers["surface"][new Pos(1, 1)].id);
 		Assert.False(map.tiles.ContainsKey(new Pos(0, 1)));
 		Assert.Equal("Floor", map.tiles[new Pos(1, 1)].id);
 		Assert.Equal(new Pos(1, 1), gc.player.pos);

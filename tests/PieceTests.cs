@@ -75,8 +75,12 @@ public class PieceTests {
 	public void KeyFollowsPlayerAndOpensLock () {
 		GameController gc = Play("", "@K..", "..L.");
 		Tile key = Game.At(gc, 1, 0);
+		// The lock's wall shades the floor to its right until it opens.
+		Tile floor = gc.map.tiles[new Pos(3, 1)];
+		Assert.NotNull(floor.shadowRender);
 		Press(gc, "DDD");
 		Assert.False(key.active);
+		Assert.Null(floor.shadowRender);
 		Press(gc, "AS");
 		Assert.Equal(new Pos(2, 1), gc.player.pos);
 	}
