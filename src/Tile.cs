@@ -1446,6 +1446,11 @@ public class Tile
 
         id = "dead";
 
+        // A solid tile that holds its cell in occupied frees it.
+        Tile standing = null;
+        map.occupied.TryGetValue(pos, out standing);
+        if (standing == this) map.occupied.Remove(pos);
+
         // Removal from the tile layer comes before Spawn, so the spawned tile is created at a
         // position this one no longer holds.
         if (layerKey == "tile")
@@ -1586,6 +1591,8 @@ public class Tile
     {
         active = false;
         string n = name;
+        // What the hidden tile leaves behind comes with it when it is revealed.
+        spawned = null;
         Kill();
         return new Surprise(n, pos.x, pos.y);
     }

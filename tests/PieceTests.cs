@@ -9,7 +9,7 @@ using Xunit;
 public class PieceTests {
 	static Dictionary<char, string> legend = new Dictionary<char, string>() {
 		{ '@', "Player" }, { 's', "SoftSwitch" }, { 'h', "HardSwitch" }, { 'D', "Door" }, { 'S', "Skeleton" },
-		{ 'K', "KeyItem" }, { 'L', "Lock" }, { 'T', "TelePad" }, { 'P', "Spawner" }
+		{ 'K', "KeyItem" }, { 'L', "Lock" }, { 'T', "TelePad" }, { 'P', "Spawner" }, { 'X', "Chest" }
 	};
 
 	static GameController Play (string extra, params string[] rows) {
@@ -107,14 +107,16 @@ public class PieceTests {
 	}
 
 	// Stepped onto, it waits for the player to leave its tile; powered by a switch, it appears on the next turn.
+	// Until then its cell is free, and the chest's coin stays hidden with it.
 	[Theory]
-	[InlineData("", "DDA")]
-	[InlineData("<conn sx=\"2\" sy=\"0\" mx=\"1\" my=\"0\"/>", "DA")]
-	public void SurpriseAppearsWhenSteppedOnOrPowered (string conn, string keys) {
-		GameController gc = Play("<levelControl>-,-,Surprise</levelControl>" + conn, conn == "" ? "@.K" : "@sK");
+	[InlineData("", "DDA", "KeyItem")]
+	[InlineData("<conn sx=\"2\" sy=\"0\" mx=\"1\" my=\"0\"/>", "DA", "Chest")]
+	public void SurpriseAppearsWhenSteppedOnOrPowered (string conn, string keys, string piece) {
+		GameController gc = Play("<levelControl>-,-,Surprise</levelControl>" + conn, conn == "" ? "@.K" : "@sX");
 		Assert.False(Closed(gc, 2, 0));
+		Assert.DoesNotContain(gc.map.allTiles, t => t.id == "Coin");
 		Press(gc, keys);
-		Assert.IsType<Follower>(Game.At(gc, 2, 0));
+		Assert.Equal(piece, Game.At(gc, 2, 0).id);
 	}
 
 	[Fact]
