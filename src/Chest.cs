@@ -9,7 +9,6 @@ public class Chest : Tile {
 
 	public override void Hit (Tile source, bool fatal = false) {
 		SoundManager.QueueDistSound("chest_open", gc.player.pos.DistTo(pos));
-		map.occupied.Remove(pos);
 		Kill();
 	}
 }
