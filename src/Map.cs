@@ -366,9 +366,9 @@ public class Map {
 		int y = 0;
 		// Runs of "ID:count" read row by row, with count defaulting to 1. E.g. "Wall:3,-:2,Floor"
 		// at width 4 places walls at (0,0)-(2,0), skips (3,0) and (0,1), then puts Floor at (1,1).
-		string[] layers = layerXml.Split(',');
-		for (int i = 0; i < layers.Length; i++) {
-			string[] pair = layers[i].Split(':');
+		string[] runs = layerXml.Split(',');
+		for (int i = 0; i < runs.Length; i++) {
+			string[] pair = runs[i].Split(':');
 			int num = 0;
 			if (pair.Length > 1) {
 				num = int.Parse(pair[1]);
@@ -416,14 +416,13 @@ public class Map {
 				case "levelControl":
 				case "entity":
 					for (int j = 0; j < num; j++) {
-						string layerLayerKey = layerKey;
-						Tile entity = Tile.CreateTile(letID, x, y, layerLayerKey);
+						Tile entity = Tile.CreateTile(letID, x, y, layerKey);
 						if (entity != null) {
-							this.layers[layerLayerKey][new Pos(x, y)] = entity;
-							if (layerLayerKey != "entity" && rot > 0) {
+							this.layers[layerKey][new Pos(x, y)] = entity;
+							if (layerKey != "entity" && rot > 0) {
 								entity.transform.localRotation = Tile.ROT[rot % 4];
 							}
-							if (layerLayerKey != "entity" && hFlip) {
+							if (layerKey != "entity" && hFlip) {
 								entity.transform.localRotation *= Tile.FLIPPEDX;
 							}
 						}
