@@ -108,7 +108,7 @@ public class Tile
     /// Screen-space steps: UP is +y although map rows grow downward. NONE has no entry.
     /// </summary>
     public static Dictionary<Dir, Vector3> DIR_TO_STEP = new Dictionary<Dir, Vector3>() {
-        { Dir.UP, Vector3.up + new Vector3(0, 0) }, { Dir.RIGHT, Vector3.right }, { Dir.DOWN, Vector3.down + new Vector3(0, 0) }, { Dir.LEFT, Vector3.left }
+        { Dir.UP, Vector3.up }, { Dir.RIGHT, Vector3.right }, { Dir.DOWN, Vector3.down }, { Dir.LEFT, Vector3.left }
     };
 
     [Flags]
@@ -1776,8 +1776,8 @@ public class Tile
     /// </summary>
     public static void TileAtVector3(Vector3 pos, ref int x, ref int y)
     {
-        x = Mathf.FloorToInt(pos.x * (1f / 16));
-        y = Mathf.FloorToInt((gc.height * 16 - pos.y) * (1f / 16));
+        x = Mathf.FloorToInt(pos.x * Map.INV_SCALE);
+        y = Mathf.FloorToInt((gc.height * 16 - pos.y) * Map.INV_SCALE);
     }
 
     /// <summary>
@@ -1786,6 +1786,6 @@ public class Tile
     /// </summary>
     public static Pos TileAtVector3(Vector3 v)
     {
-        return new Pos(Mathf.FloorToInt(v.x * (1f / 16)), Mathf.FloorToInt(v.y * (1f / 16)));
+        return new Pos(Mathf.FloorToInt(v.x * Map.INV_SCALE), Mathf.FloorToInt(v.y * Map.INV_SCALE));
     }
 }
