@@ -83,12 +83,12 @@ public class Actor : Tile {
 	/// </summary>
 	public virtual Tile.Dir CanMove (bool walk = false) {
 		Tile.Dir d = Dir.NONE;
-		Tile tmp = null, n = null;
+		Tile test = null, n = null;
 		for (int i = 0; i < DIRS.Length; i++) {
-			Pos dir = pos.Dir(DIRS[i], 1);
-			map.tiles.TryGetValue(dir, out tmp);
-			if (tmp != null && (tmp.prop & Prop.WALKABLE) != 0) {
-				map.occupied.TryGetValue(dir, out n);
+			Pos dest = pos.Dir(DIRS[i], 1);
+			map.tiles.TryGetValue(dest, out test);
+			if (test != null && (test.prop & Prop.WALKABLE) != 0) {
+				map.occupied.TryGetValue(dest, out n);
 				if (n == null) d |= DIRS[i];
 				else if ((n.prop & Prop.CRATE) != 0) {
 					// A crate counts as open only if it can itself slide one more tile the same
@@ -131,18 +131,18 @@ public class Actor : Tile {
 		public ActorSorter () {}
 		
 		public int Compare (Actor a, Actor b) {
-			int dist = a.pos.x - target.x;
-			int countY = a.pos.y - target.y;
-			if (dist < 0) dist = -dist;
-			if (countY < 0) countY = -countY;
-			int check = dist + countY;
+			int distX = a.pos.x - target.x;
+			int distY = a.pos.y - target.y;
+			if (distX < 0) distX = -distX;
+			if (distY < 0) distY = -distY;
+			int distA = distX + distY;
 			
-			dist = b.pos.x - target.x;
-			countY = b.pos.y - target.y;
-			if (dist < 0) dist = -dist;
-			if (countY < 0) countY = -countY;
-			if (check < dist + countY) return 1;
-			else if (check > dist + countY) return -1;
+			distX = b.pos.x - target.x;
+			distY = b.pos.y - target.y;
+			if (distX < 0) distX = -distX;
+			if (distY < 0) distY = -distY;
+			if (distA < distX + distY) return 1;
+			else if (distA > distX + distY) return -1;
 			if (a.itemNum < b.itemNum) return 1;
 			else if (a.itemNum > b.itemNum) return -1;
 			return 0;
@@ -398,13 +398,13 @@ public class Actor : Tile {
 	}
 	
 	public virtual void AttackAnim (Tile target) {
-		int attack = 0;
+		int delay = 0;
 		if (target == gc.player) {
-			attack = 25;
-			SoundManager.QueueDelaySound("enemy_attack", 1f, attack);
+			delay = GameController.DEATH_PAUSE;
+			SoundManager.QueueDelaySound("enemy_attack", 1f, delay);
 		} else SoundManager.QueueDistSound("enemy_attack", gc.player.pos.DistTo(pos), "", 1f);
 		
-		Anim fx = map.TempAnim(Vector3TileOffset(pos, 0, -0.5f), "enemySlash", Lib.inst.slashScenes, "enemy", attack, false, 0, "fx");
+		Anim fx = map.TempAnim(Vector3TileOffset(pos, 0, -0.5f), "enemySlash", Lib.inst.slashScenes, "enemy", delay, false, 0, "fx");
 		fx.transform.localRotation = DIR_TO_ROT[dir];
 		fx.renderer.sortingLayerName = "fx";
 	}

@@ -71,7 +71,7 @@ public class Bishop : Actor {
 	}
 	
 	public override void PlayerDeathPauseBegin () {
-		if (target == gc.player) anim.DelayScene(25, "in", false);
+		if (target == gc.player) anim.DelayScene(GameController.DEATH_PAUSE, "in", false);
 	}
 	
 	public override void SetDanger () {

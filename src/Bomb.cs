@@ -39,21 +39,21 @@ public class Bomb : Tile {
 		int power = hitMap[pos] + (initiator ? 0 : 1);
 		// Chained blasts skip the tile the chain came from.
 		List<Pos> neighbours = pos.GetNeighbours(true, dir == Dir.NONE);
-		int count = 0;
+		int start = 0;
 		switch (dir) {
 		// Starting index into the eight neighbours; it orders the sweep from the side the blast
 		// came from.
 		case Dir.UP:
-			count = 5;
+			start = 5;
 			break;
 		case Dir.RIGHT:
-			count = 7;
+			start = 7;
 			break;
 		case Dir.DOWN:
-			count = 1;
+			start = 1;
 			break;
 		case Dir.LEFT:
-			count = 3;
+			start = 3;
 			break;
 		}
 		for (int i = 0; i < neighbours.Count; i++) {
@@ -71,7 +71,7 @@ public class Bomb : Tile {
 		}
 		int offset = 3;
 		for (int i = 0; i < 8; i++) {
-			Pos test = neighbours[(count + i) % 8];
+			Pos test = neighbours[(start + i) % 8];
 			if (dir == Dir.NONE || test != source) {
 				// Only tiles first reached at this power are hit here, so no tile is hit twice by
 				// one chain.
@@ -84,8 +84,8 @@ public class Bomb : Tile {
 					Tile t = null;
 					map.tiles.TryGetValue(test, out t);
 					if (t != null && (t.prop & Prop.WALL) == 0) {
-						int anim = dir == Dir.NONE ? 0 : offset * 2 + power;
-						map.TempAnim(Vector3AtTile(test), "bang", Lib.inst.bangScenes, "idle", anim, true, FX_Z);
+						int delay = dir == Dir.NONE ? 0 : offset * 2 + power;
+						map.TempAnim(Vector3AtTile(test), "bang", Lib.inst.bangScenes, "idle", delay, true, FX_Z);
 					}
 				}
 			}

@@ -92,7 +92,7 @@ public class Ghost : Actor {
 	}
 
 	public override void Chase() {
-		int d = int.MaxValue;
+		int lowestDist = int.MaxValue;
 		Dir newDir = Dir.NONE;
 		// While the player is stealthed the ghost picks no direction at all.
 		if (Tile.gc.player.stealthed > 0) {
@@ -111,9 +111,9 @@ public class Ghost : Actor {
 				Tile.map.occupied.ContainsKey(p) && (Tile.map.occupied[p].team == team || (Tile.map.occupied[p].prop & Tile.Prop.ENEMY_IGNORE) != 0) ||
 				(Tile.map.tiles.ContainsKey(p) && (Tile.map.tiles[p].prop & (Tile.Prop.STEALTH | Tile.Prop.FOG | Tile.Prop.NO_AI_FLOOD)) != 0))
 				continue;
-			int d2 = p.DistTo(Tile.gc.player.pos);
-			if (d2 < d || (d2 == d && dir == this.dir)) {
-				d = d2;
+			int challengeDist = p.DistTo(Tile.gc.player.pos);
+			if (challengeDist < lowestDist || (challengeDist == lowestDist && dir == this.dir)) {
+				lowestDist = challengeDist;
 				newDir = dir;
 			}
 		}

@@ -19,7 +19,7 @@ public class Hopper : Monster {
 			case State.IDLE: {
 				Chase();
 				if (dir != Dir.NONE) {
-					gfx = new EaseGfx(gameObject, ToVector3(), ToVector3(dir), Easing.Linear, 3, EaseGfx.Transit.POSITION);
+					gfx = new EaseGfx(gameObject, ToVector3(), ToVector3(dir), Easing.Linear, MOVE_FRAMES, EaseGfx.Transit.POSITION);
 					// In the air it leaves occupied and sits in airOccupied; the landing tile is
 					// reserved so no other actor can claim it during the jump.
 					Tile.map.occupied.Remove(pos);
@@ -36,7 +36,7 @@ public class Hopper : Monster {
 			}
 			case State.JUMPING: {
 				Tile.map.airOccupied.Remove(pos);
-				gfx = new EaseGfx(gameObject, ToVector3(), ToVector3(dir), Easing.Linear, 3, EaseGfx.Transit.POSITION);
+				gfx = new EaseGfx(gameObject, ToVector3(), ToVector3(dir), Easing.Linear, MOVE_FRAMES, EaseGfx.Transit.POSITION);
 
 				oldPos = pos;
 				pos.Step(dir);
@@ -132,7 +132,7 @@ public class Hopper : Monster {
 	}
 
 	public override void Chase() {
-		int d = int.MaxValue;
+		int lowestDist = int.MaxValue;
 		Dir newDir = Dir.NONE;
 		for (int i = 0; i < DIRS.Length; i++) {
 			Tile t = null;
@@ -145,9 +145,9 @@ public class Hopper : Monster {
 				!Tile.map.reserved.ContainsKey(p) && 
 				!Tile.map.airOccupied.ContainsKey(pos.Dir(dir))) {
 				if (!Tile.map.occupied.ContainsKey(p) || Tile.map.occupied[p].team != team) {
-					int d2 = p.DistTo(Tile.gc.player.pos);
-					if (d2 < d || (d2 == d && dir == this.dir)) {
-						d = d2;
+					int challengeDist = p.DistTo(Tile.gc.player.pos);
+					if (challengeDist < lowestDist || (challengeDist == lowestDist && dir == this.dir)) {
+						lowestDist = challengeDist;
 						newDir = dir;
 					}
 				}

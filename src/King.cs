@@ -79,7 +79,7 @@ public class King : Actor {
 
 	public override void PlayerDeathPauseBegin() {
 		if (target == Tile.gc.player) {
-			anim.DelayScene(25, "in", false);
+			anim.DelayScene(GameController.DEATH_PAUSE, "in", false);
 		}
 	}
 
@@ -103,7 +103,7 @@ public class King : Actor {
 	}
 
 	public override void Chase() {
-		int d = int.MaxValue;
+		int lowestDist = int.MaxValue;
 		KDir newDir = KDir.NONE;
 		for (int i = 0; i < KDIRS.Length; i++) {
 			Tile t = null;
@@ -114,9 +114,9 @@ public class King : Actor {
 				if (!Tile.map.occupied.ContainsKey(p) || Tile.map.occupied[p].team != team) {
 					// King ranks moves by walkDist rather than straight distance, so it follows
 					// walkable paths toward the player.
-					int d2 = Tile.map.walkDist[p];
-					if (d2 < d || (d2 == d && this.kDir == kDir)) {
-						d = d2;
+					int challengeDist = Tile.map.walkDist[p];
+					if (challengeDist < lowestDist || (challengeDist == lowestDist && this.kDir == kDir)) {
+						lowestDist = challengeDist;
 						newDir = kDir;
 					}
 				}

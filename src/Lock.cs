@@ -32,7 +32,7 @@ public class Lock : Tile
             // when removing them, so adds and removes match.
             if (Tile.map.tiles.ContainsKey(neighbor))
             {
-                Tile.map.AddStepTrigger(neighbor, new Map.StepTrigger(this.StepTrigger));
+                Tile.map.AddStepTrigger(neighbor, this.StepTrigger);
             }
         }
         this.anim = Tile.map.AddAnim(this.renderer, this.depthSorter, Lib.inst.lockScenes, "up", false, 0);
@@ -67,13 +67,12 @@ public class Lock : Tile
         {
             wall.prop &= ~Tile.Prop.WALL;
         }
-        int i;
-        for (i = 0; i < Tile.DIRS.Length; i++)
+        for (int i = 0; i < Tile.DIRS.Length; i++)
         {
             Pos neighbor = this.pos.Dir(Tile.DIRS[i], 1);
             if (Tile.map.tiles.ContainsKey(neighbor))
             {
-                Tile.map.RemoveStepTrigger(neighbor, new Map.StepTrigger(this.StepTrigger));
+                Tile.map.RemoveStepTrigger(neighbor, this.StepTrigger);
             }
         }
         // Shadows are recomputed only after the floor's WALL flag has been cleared.

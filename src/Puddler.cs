@@ -46,14 +46,14 @@ public class Puddler : Actor
             int qFirst = queue.Count;
             while (qFirst-- > 0)
             {
-                Tile t1 = queue.Dequeue();
+                Tile now = queue.Dequeue();
 
                 // process in a random direction to make puddles spread out in a random way
                 int rotOff = Rng.GetInt(4);
 
                 for (int i = 0; i < 4; i++)
                 {
-                    p = t1.pos.Dir(Tile.DIRS[(i + rotOff) % 4]);
+                    p = now.pos.Dir(Tile.DIRS[(i + rotOff) % 4]);
                     Tile.map.tiles.TryGetValue(p, out tile);
                     if (tile != null && (tile.prop & Tile.Prop.WALKABLE) != 0 && !Tile.map.occupied.ContainsKey(p) &&
                     !closed.ContainsKey(p))
@@ -175,7 +175,7 @@ public class Puddler : Actor
 
         for (int i = 0; i < Tile.DIRS.Length; i++)
         {
-            var t = default(Tile);
+            Tile t = null;
             // Starting the scan at turnCount rotates which direction wins a distance tie, so ties
             // do not always go the same way.
             Tile.Dir d = Tile.DIRS[(turnCount + i) % Tile.DIRS.Length];
@@ -204,20 +204,20 @@ public class Puddler : Actor
                     // put the new backup in the right order, if there are enough existing backups to compare to
                     else if (backup.Count > 1)
                     {
-                        int i2 = 0;
+                        int j;
 
-                        // skip i=0 since that's the global best and the backup loop starts at 1
-                        for (i2 = 1; i2 < backup.Count; i2++)
+                        // skip index 0 since that's the global best and the backup loop starts at 1
+                        for (j = 1; j < backup.Count; j++)
                         {
-                            if (backupValues[i2] > dirDist)
+                            if (backupValues[j] > dirDist)
                             {
-                                backup.Insert(i2, d);
-                                backupValues.Insert(i2, dirDist);
+                                backup.Insert(j, d);
+                                backupValues.Insert(j, dirDist);
                                 break;
                             }
                         }
                         // insertion didn't happen, so this is the new worst value
-                        if (i2 == backup.Count)
+                        if (j == backup.Count)
                         {
                             backup.Add(d);
                             backupValues.Add(dirDist);

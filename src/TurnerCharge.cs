@@ -79,8 +79,8 @@ public class TurnerCharge : Turner {
 		}
 		oldPos = pos;
 		yPos = transform.localPosition.y;
-		gfx = new EaseGfx(gameObject, ToVector3(Tile.Dir.NONE), Tile.Vector3AtTile(chargeTo), (EaseGfx.Ease)Easing.Linear,
-			3, EaseGfx.Transit.POSITION
+		gfx = new EaseGfx(gameObject, ToVector3(Tile.Dir.NONE), Tile.Vector3AtTile(chargeTo), Easing.Linear,
+			MOVE_FRAMES, EaseGfx.Transit.POSITION
 		);
 		// Occupancy is moved from the start tile to chargeTo in one step, so tiles passed over are
 		// never marked occupied.
