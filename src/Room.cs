@@ -195,9 +195,9 @@ public class Room {
                 rooms.Clear();
                 rooms.Add(current);
                 Dictionary<Pos, bool> killedTiles = new Dictionary<Pos, bool>();
-                List<Tile> lt = new List<Tile>(tiles.Values);
-                for (int i = 0; i < lt.Count; ++i) {
-                    t = lt[i];
+                List<Tile> oldTiles = new List<Tile>(tiles.Values);
+                for (int i = 0; i < oldTiles.Count; ++i) {
+                    t = oldTiles[i];
                     // A tile shared by several rooms carries several id bits. It is killed only
                     // when invert is its sole owner; otherwise just the stale bit is cleared, so
                     // overlapping border walls survive.
@@ -304,15 +304,15 @@ public class Room {
         int closest = int.MaxValue;
         Tile.Dir shopGateDir = Tile.Dir.NONE;
         while (gates > 0) {
-            int gpos = Rng.GetInt(dirs.Count);
-            Tile.Dir dir1 = dirs[gpos];
+            int dirIndex = Rng.GetInt(dirs.Count);
+            Tile.Dir gateDir = dirs[dirIndex];
             // The direction leading back to the entrance is skipped. Each tried direction is
             // removed, so the loop needs enough distinct directions left to place every gate.
-            if (dir1 != Tile.FLIP_DIR[dir]) {
+            if (gateDir != Tile.FLIP_DIR[dir]) {
                 int gx = 0;
                 int gy = 0;
 
-                switch (dir1) {
+                switch (gateDir) {
                     case Tile.Dir.UP:
                         gx = x + col + Rng.GetInt(width - (col * 2));
                         gy = y;
@@ -343,28 +343,28 @@ public class Room {
                 if (shoppingTime && distToEntrance <= closest) {
                     shopGate = g;
                     closest = distToEntrance;
-                    shopGateDir = dir1;
+                    shopGateDir = gateDir;
                 }
 
                 spaces.Add(g);
                 --gates;
             }
-            dirs.RemoveAt(gpos);
+            dirs.RemoveAt(dirIndex);
         }
 
         for (int i = 0; i < spaces.Count; ++i) {
-            Pos p1 = spaces[i];
-            tiles.TryGetValue(p1, out t);
+            Pos gatePos = spaces[i];
+            tiles.TryGetValue(gatePos, out t);
             if (t != null) {
-                if (shoppingTime && p1 == shopGate) {
-                    closet = new Closet(Closet.Type.SHOP, p1, SHOP_WIDTH, SHOP_HEIGHT, tiles, shopGateDir, this, floorWeights, GROUP_NAMES[groupIndex]);
+                if (shoppingTime && gatePos == shopGate) {
+                    closet = new Closet(Closet.Type.SHOP, gatePos, SHOP_WIDTH, SHOP_HEIGHT, tiles, shopGateDir, this, floorWeights, GROUP_NAMES[groupIndex]);
                     // Clearing shoppingTime here means only one shop is built per SHOP_INTERVAL
                     // trigger.
                     shoppingTime = false;
                 }
                 else {
                     Gate g = Gate.Create(t, this, dir != Tile.Dir.NONE);
-                    if (p1 == far) {
+                    if (gatePos == far) {
                         g.SetAdvanced();
                     }
                 }
@@ -385,9 +385,9 @@ public class Room {
         // 63 cells, times 0.2 = 12.6, giving 13 walls.
         int numblocks = Mathf.CeilToInt(openSpaces.Count * wallRatio);
         for (int i = 0; i < numblocks; ++i) {
-            int pos = Rng.GetInt(openSpaces.Count);
-            p = openSpaces[pos];
-            openSpaces.RemoveAt(pos);
+            int index = Rng.GetInt(openSpaces.Count);
+            p = openSpaces[index];
+            openSpaces.RemoveAt(index);
             int w = Rng.GetWeighted(wallWeights);
             plan[p] = "Wall" + GROUP_NAMES[groupIndex] + "Proc" + w;
         }
@@ -421,7 +421,7 @@ public class Room {
         // route. The safety cap stops a walk that cannot converge.
         for (int i = 0; i < spaces.Count; ++i) {
             p = entrance;
-            Pos d = spaces[i];
+            Pos gate = spaces[i];
             Tile.Dir curDir = Tile.Dir.NONE;
             // The initial heading points inward from whichever border the entrance lies on; WalkTo
             // prefers to keep this heading on ties.
@@ -448,8 +448,8 @@ public class Room {
                 }
             }
             safety = 0;
-            while (p.DistTo(d) > 1) {
-                p = WalkTo(p, d, count, ref curDir);
+            while (p.DistTo(gate) > 1) {
+                p = WalkTo(p, gate, count, ref curDir);
                 plan[p] = RESERVED;
                 ++count;
                 if (safety++ > 200) {
@@ -461,9 +461,9 @@ public class Room {
 
 
         //clear square around the junction
-        int mod = (dir == Tile.Dir.NONE ? 2 : 1);
-        for (int j = junction.y - mod; j <= junction.y + mod; ++j) {
-            for (int i = junction.x - mod; i <= junction.x + mod; ++i) {
+        int radius = (dir == Tile.Dir.NONE ? 2 : 1);
+        for (int j = junction.y - radius; j <= junction.y + radius; ++j) {
+            for (int i = junction.x - radius; i <= junction.x + radius; ++i) {
                 p2.x = i;
                 p2.y = j;
                 plan[p2] = RESERVED;
@@ -603,9 +603,9 @@ public class Room {
         //now we parse plan and paste everything
         for (int i = 0; i < openSpaces.Count; ++i) {
             p = openSpaces[i];
-            int gapInt = 0;
+            int num = 0;
             string nameOnly = plan[p];
-            string prefix = Tile.PrefixAndNumber(nameOnly, out gapInt);
+            string prefix = Tile.PrefixAndNumber(nameOnly, out num);
             tiles.TryGetValue(p, out t);
             if (t != null) {
                 // Reserved and empty cells keep their plain floor.
@@ -646,7 +646,7 @@ public class Room {
         }
 
         // RoomInit runs only after every entity exists, so each one can inspect the final plan.
-        roomActions.ForEach(i => i.RoomInit(plan));
+        roomActions.ForEach(a => a.RoomInit(plan));
 
         if (closet != null) closet.Create();
 
@@ -655,9 +655,9 @@ public class Room {
             Tile next = null;
             prevTiles.TryGetValue(entrance.Dir(dir, 1), out next);
             if (next != null) {
-                List<Tile> tArray = new List<Tile> { next };
+                List<Tile> seeds = new List<Tile> { next };
                 //get flood
-                towardGate = map.FloodTiles(tArray, AddToSpawns, prevTiles) + 3;
+                towardGate = map.FloodTiles(seeds, AddToSpawns, prevTiles) + 3;
             }
             else {
                 Debug.Log("ERROR: new room inaccessible at " + entrance.Dir(dir, 1).ToString());
@@ -665,21 +665,21 @@ public class Room {
         }
 
         //wall shadows
-        List<Tile> mt = new List<Tile>(tiles.Values);
-        foreach (Tile i in mt) {
-            if ((i.prop & Tile.Prop.WALKABLE) != 0) {
-                prevTiles.TryGetValue(i.pos, out t);
-                i.GetWallShadow((t == null ? 0 : towardGate));
+        List<Tile> mapTiles = new List<Tile>(tiles.Values);
+        foreach (Tile tile in mapTiles) {
+            if ((tile.prop & Tile.Prop.WALKABLE) != 0) {
+                prevTiles.TryGetValue(tile.pos, out t);
+                tile.GetWallShadow((t == null ? 0 : towardGate));
             }
         }
     }
 
     //static methods START
     public static void Create(Pos player, Pos entrance, Dictionary<Pos, Tile> tiles, Tile.Dir dir = Tile.Dir.NONE, Room current = null) {
-        // The first room is 9 wide and INIT_HEIGHT tall. Each later room grows one axis by 2, or
+        // The first room is INIT_WIDTH wide and INIT_HEIGHT tall. Each later room grows one axis by 2, or
         // shrinks it by 1 when the growth would reach the maximum. Example: width 15 becomes 17,
         // which is not below 16, so it becomes 14.
-        int width = 9;
+        int width = INIT_WIDTH;
         int height = INIT_HEIGHT;
         if (current != null) {
             width = current.width;
@@ -799,71 +799,69 @@ public class Room {
     public void PlantItem(List<Pos> spaces, string item, Dictionary<Pos, string> plan) {
         // An empty list is silently ignored, so a crowded room simply gets fewer items.
         if (spaces.Count > 0) {
-            int pos = Rng.GetInt(spaces.Count);
-            Pos p = spaces[pos];
-            spaces.RemoveAt(pos);
+            int index = Rng.GetInt(spaces.Count);
+            Pos p = spaces[index];
+            spaces.RemoveAt(index);
             plan[p] = item;
             lastPlant = item;
         }
     }
 
     public string GetItem(string[] names, float[] weights, float[] decay = null, int[] counts = null, int[] limits = null) {
-        int pos = 0;
-        pos = Rng.GetWeighted(weights);
+        int index = Rng.GetWeighted(weights);
         if (decay != null) {
             // Decay lowers the chosen type's weight for the rest of this room, clamped at zero.
-            weights[pos] -= decay[pos];
-            if (weights[pos] < 0) {
-                weights[pos] = 0;
+            weights[index] -= decay[index];
+            if (weights[index] < 0) {
+                weights[index] = 0;
             }
         }
         if (counts != null) {
-            ++counts[pos];
+            ++counts[index];
             // The weight drops to zero once the next pick would exceed the limit. Example: limit 2
             // zeroes it after the 1st pick, so at most 2 of that type are placed if the 2nd pick
             // was already drawn... the check uses counts+1, so with limit 2 only one pick passes
             // before zeroing.
-            if (limits[pos] > 0 && counts[pos] + 1 > limits[pos]) {
-                weights[pos] = 0;
+            if (limits[index] > 0 && counts[index] + 1 > limits[index]) {
+                weights[index] = 0;
             }
         }
-        string tname = names[pos];
-        return tname;
+        return names[index];
     }
 
 
     public static bool AddToSpawns(Tile t, int dist) {
-        RiseGfx p = new RiseGfx(t.renderer, t.depthSorter, dist * 2, true);
-        gc.gfxs.Add(p);
-        fadeIns.Add(p);
+        RiseGfx rise = new RiseGfx(t.renderer, t.depthSorter, dist * 2, true);
+        gc.gfxs.Add(rise);
+        fadeIns.Add(rise);
         return true;
     }
 
     public Pos WalkTo(Pos p, Pos dest, int stepCount, ref Tile.Dir currentDir) {
-        int dist = int.MaxValue;
-        Pos pbest = new Pos();
+        int bestDist = int.MaxValue;
+        Pos bestPos = new Pos();
         Tile.Dir bestDir = Tile.Dir.NONE;
         //target tile, followed by directions
         for (int i = 0; i < Tile.DIRS.Length; ++i) {
             // The starting direction rotates with stepCount, so equal-distance ties break
             // differently at each step. This makes paths zigzag instead of running straight.
-            Tile.Dir d1 = Tile.DIRS[(stepCount + i) % Tile.DIRS.Length];
-            Pos p2 = p.Dir(d1, 1);
+            Tile.Dir stepDir = Tile.DIRS[(stepCount + i) % Tile.DIRS.Length];
+            Pos step = p.Dir(stepDir, 1);
             // Steps stay strictly inside the border walls.
-            if ((p2.x > x) && (p2.y > y) && (p2.x < (x + (width - 1))) && (p2.y < (y + (height - 1)))) {
-                int d = p2.DistTo(dest);
+            if ((step.x > x) && (step.y > y) && (step.x < (x + (width - 1))) && (step.y < (y + (height - 1)))) {
+                int stepDist = step.DistTo(dest);
                 // On equal distance the current heading wins, as long as it is checked after an
                 // earlier tie.
-                if (d < dist || (d == dist && d1 == currentDir)) {
-                    dist = d;
-                    pbest = p2;
-                    bestDir = d1;
+                if (stepDist < bestDist || (stepDist == bestDist && stepDir == currentDir)) {
+                    bestDist = stepDist;
+                    bestPos = step;
+                    bestDir = stepDir;
                 }
             }
         }
 
         currentDir = bestDir;
-        return pbest;
+        return bestPos;
     }
 
     public Dictionary<Pos, string> InitStringMap() {
@@ -895,9 +893,9 @@ public class Room {
             // This processes the queue level by level. Any non-null plan cell counts as passable,
             // which means holes (null) and cells outside the plan block the flood.
             while (c-- > 0) {
-                Pos p2 = q.Dequeue();
+                Pos now = q.Dequeue();
                 for (int i = 0; i < Tile.DIRS.Length; ++i) {
-                    next = p2.Dir(Tile.DIRS[i], 1);
+                    next = now.Dir(Tile.DIRS[i], 1);
                     tiles.TryGetValue(next, out curName);
                     if (curName != null && !explored.ContainsKey(next)) {
                         explored[next] = true;
