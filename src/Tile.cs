@@ -261,7 +261,6 @@ public class Tile
     {
         Tile ret = null;
         int num;
-        Prop prop = Prop.NONE;
         string name = PrefixAndNumber(id, out num);
 
         // Level-control markers never produce a tile of their own.
@@ -619,7 +618,6 @@ public class Tile
                 //sorry
                 if (layerKey == "levelControl") return null;
                 ret = new Tile(id, x, y, layerKey);
-                ret.prop |= prop;
                 break;
             case "Walker":
                 //asset list only specifies "Walker" sometimes
@@ -630,7 +628,6 @@ public class Tile
                 //sorry
                 if (layerKey == "levelControl") return null;
                 ret = new Tile(id, x, y, layerKey);
-                ret.prop |= prop;
                 break;
         }
 
